@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -34,7 +35,26 @@ namespace XwaInstallerManager
 
             AssemblyVersion = assemblySemVersion;
 
+            // Each package added reports its download state, so the commands that CanDownload
+            // gates are re-read when a download starts or ends.
+            Packages.Packages.CollectionChanged += (sender, e) =>
+            {
+                foreach (XwaPackage package in e.NewItems ?? Array.Empty<XwaPackage>())
+                {
+                    package.PropertyChanged += OnPackagePropertyChanged;
+                }
+            };
+
             Packages.Refresh();
+        }
+
+        private void OnPackagePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(XwaPackage.DownloadVisibilityState))
+            {
+                CheckForUpdatesCommand.NotifyCanExecuteChanged();
+                OpenSettingsWindowCommand.NotifyCanExecuteChanged();
+            }
         }
 
         public SemVersion AssemblyVersion { get; private set; }
@@ -157,6 +177,8 @@ namespace XwaInstallerManager
         {
             var settingsWindow = new SettingsWindow(Application.Current.MainWindow);
             settingsWindow.ShowDialog();
+            // The mod directory may have changed.
+            LaunchXwaManagerCommand.NotifyCanExecuteChanged();
         }
 
         /// <summary>

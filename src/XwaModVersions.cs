@@ -39,7 +39,7 @@ namespace XwaInstallerManager
             get
             {
                 // A null or badly formatted Date gives DateTime.MinValue instead of throwing.
-                DateTime.TryParseExact(Date, DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var result);
+                DateTime.TryParseExact(Date, DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var result);
                 return result;
             }
             set => Date = value.ToString(DateTimeFormat, CultureInfo.InvariantCulture);

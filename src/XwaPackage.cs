@@ -40,9 +40,11 @@ namespace XwaInstallerManager
         DateTime _packageDate;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(LaunchUrlCommand))]
         XwaMod _mod;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(LaunchChangeLogCommand))]
         XwaModVersion _modVersion;
 
         [ObservableProperty]

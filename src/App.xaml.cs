@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace XwaInstallerManager
+{
+    /// <summary>
+    /// The start: App.xaml opens MainWindow.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
