@@ -368,6 +368,8 @@ namespace XwaInstallerManager
                             // folder browser opens in that case as well as on No.
                             if (result != MessageBoxResult.Yes)
                             {
+                                // A cancelled folder browser leaves the path null and stops the install.
+                                prerequisitePath = null;
                                 dispatcher(() =>
                                 {
                                     FolderBrowserForWPF.Dialog openFileDialog = new()
@@ -380,6 +382,7 @@ namespace XwaInstallerManager
                                         return;
                                     prerequisitePath = openFileDialog.FileName;
                                 });
+                                if (prerequisitePath == null) return;
                             }
 
                             // Install mod in a sub-folder with the base name of the package.
