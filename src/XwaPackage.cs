@@ -60,7 +60,7 @@ namespace XwaInstallerManager
         [ObservableProperty]
         string _downloadProgressMessage;
 
-        bool _isValidCheckValidPackageCache;
+        bool _cachedIsValid;
 
         public XwaPackage()
         {
@@ -149,7 +149,7 @@ namespace XwaInstallerManager
 
         public bool IsPackageValid => CheckValidPackage();
 
-        string _packagePathCheckValidPackageCache = string.Empty;
+        string _cachedPackagePath = string.Empty;
         public bool CheckValidPackage()
         {
             // While a download is running, the file on disk is partial. Returning here without
@@ -157,18 +157,18 @@ namespace XwaInstallerManager
             if (DownloadVisibilityState == DownloadState.Downloading) return false;
             if (!HasPackagePath)
             {
-                _isValidCheckValidPackageCache = false;
-                _packagePathCheckValidPackageCache = string.Empty;
+                _cachedIsValid = false;
+                _cachedPackagePath = string.Empty;
                 return false;
             }
             // The cache is keyed only on the path, compared case-insensitively. A file replaced at
             // the same path keeps its old result until the path is cleared or changed.
-            if (string.Equals(PackagePath, _packagePathCheckValidPackageCache, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(PackagePath, _cachedPackagePath, StringComparison.OrdinalIgnoreCase))
             {
-                return _isValidCheckValidPackageCache;
+                return _cachedIsValid;
             }
-            _isValidCheckValidPackageCache = false;
-            _packagePathCheckValidPackageCache = string.Empty;
+            _cachedIsValid = false;
+            _cachedPackagePath = string.Empty;
             bool hasScript = false;
             bool hasJson = false;
             try
@@ -200,9 +200,9 @@ namespace XwaInstallerManager
                 hasScript = false;
                 hasJson = false;
             }
-            _isValidCheckValidPackageCache = hasScript && hasJson;
-            _packagePathCheckValidPackageCache = PackagePath;
-            return _isValidCheckValidPackageCache;
+            _cachedIsValid = hasScript && hasJson;
+            _cachedPackagePath = PackagePath;
+            return _cachedIsValid;
         }
 
         [RelayCommand]
@@ -344,7 +344,7 @@ namespace XwaInstallerManager
                             // Install mod in a sub-folder with the base name of the package.
                             installPath = installPath + "\\" + PackageBaseName;
                             // Select a new installation directory.
-                            installPath = GetNewInstalllDirectory("vanilla", vanillaPath, installPath, dispatcher);
+                            installPath = GetNewInstallDirectory("vanilla", vanillaPath, installPath, dispatcher);
                             // A null or empty path means the user declined or the folder was
                             // rejected. The install stops before anything is copied.
                             if (string.IsNullOrEmpty(installPath)) return;
@@ -388,7 +388,7 @@ namespace XwaInstallerManager
                             // Install mod in a sub-folder with the base name of the package.
                             installPath = installPath + "\\" + PackageBaseName;
                             // Select a new installation directory.
-                            installPath = GetNewInstalllDirectory(Prerequisite, prerequisitePath, installPath, dispatcher);
+                            installPath = GetNewInstallDirectory(Prerequisite, prerequisitePath, installPath, dispatcher);
                             if (string.IsNullOrEmpty(installPath)) return;
 
                             // Copy the X-Wing Alliance directory to the selected directory.
@@ -420,7 +420,7 @@ namespace XwaInstallerManager
                                 {
                                     installPath = installPath + "\\" + PackageBaseName;
                                 }
-                                installPath = SelectInstalllDirectory(PackageBaseName, installPath, dispatcher);
+                                installPath = SelectInstallDirectory(PackageBaseName, installPath, dispatcher);
                             }
 
                             if (string.IsNullOrEmpty(installPath)) return;
@@ -445,7 +445,7 @@ namespace XwaInstallerManager
                                     installPath = installPath + "\\" + Prerequisite;
                                 }
 
-                                installPath = SelectInstalllDirectory(Prerequisite, installPath, dispatcher);
+                                installPath = SelectInstallDirectory(Prerequisite, installPath, dispatcher);
                             }
 
                             if (string.IsNullOrEmpty(installPath)) return;
@@ -512,7 +512,7 @@ namespace XwaInstallerManager
         /// Returns an existing, empty folder outside basePath, or null when the user cancels or the
         /// folder fails a check.
         /// </summary>
-        string GetNewInstalllDirectory(string baseName, string basePath, string installPath, Action<Action> dispatcher)
+        string GetNewInstallDirectory(string baseName, string basePath, string installPath, Action<Action> dispatcher)
         {
             string folder = string.Empty;
 
@@ -575,10 +575,10 @@ namespace XwaInstallerManager
         }
 
         /// <summary>
-        /// Patches go into an existing install, so unlike GetNewInstalllDirectory there is no
+        /// Patches go into an existing install, so unlike GetNewInstallDirectory there is no
         /// emptiness check. Only folders inside the vanilla install are refused.
         /// </summary>
-        string SelectInstalllDirectory(string baseName, string installPath, Action<Action> dispatcher)
+        string SelectInstallDirectory(string baseName, string installPath, Action<Action> dispatcher)
         {
             string folder = string.Empty;
 
