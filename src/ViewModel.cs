@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -31,9 +30,7 @@ namespace XwaInstallerManager
                 Assembly.GetExecutingAssembly()
                     .GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion,
                 SemVersionStyles.Any, out var assemblyVersion);
-            var assemblySemVersion = assemblyVersion ?? new SemVersion(0);
-
-            AssemblyVersion = assemblySemVersion;
+            AssemblyVersion = assemblyVersion ?? new SemVersion(0);
 
             // Each package added reports its download state, so the commands that CanDownload
             // gates are re-read when a download starts or ends.
@@ -105,15 +102,14 @@ namespace XwaInstallerManager
                 return false;
             }
 
-            var assemblyVersion = AssemblyVersion;
             SemVersion.TryParse(responses[0], SemVersionStyles.Any, out var latestVersion);
             // Stored even when no prompt follows. It is null when the response does not parse.
             AssemblyVersionUpdate = latestVersion;
 
             // CompareSortOrderTo ranks a prerelease below its release, so the prompt appears only
             // when the running build sorts strictly lower.
-            if (assemblyVersion != null && latestVersion != null &&
-                assemblyVersion.CompareSortOrderTo(latestVersion) < 0 &&
+            if (AssemblyVersion != null && latestVersion != null &&
+                AssemblyVersion.CompareSortOrderTo(latestVersion) < 0 &&
                 MessageBox.Show(Application.Current.MainWindow,
                     "An update for X-Wing Alliance Installer Manager is available.\n" + $"Current version is v{AssemblyVersion}.\n"
                     + $"Updated version is v{AssemblyVersionUpdate}.\n" + "Do you want to install it now?",
@@ -156,8 +152,7 @@ namespace XwaInstallerManager
                     {
                         continue;
                     }
-                    var source = modVersion.Sources[0];
-                    var sourceUrl = source.Url;
+                    var sourceUrl = modVersion.Sources[0].Url;
                     var installerName = modVersion.InstallerFileName;
 
                     if (string.IsNullOrEmpty(sourceUrl) || string.IsNullOrEmpty(installerName))
@@ -165,9 +160,8 @@ namespace XwaInstallerManager
                         continue;
                     }
                     var url = Path.Combine(sourceUrl, installerName);
-                    var dateUtc = modVersion.DateUtc;
 
-                    Packages.AddOrUpdatePackage(url, null, dateUtc, mod, modVersion);
+                    Packages.AddOrUpdatePackage(url, null, modVersion.DateUtc, mod, modVersion);
                 }
             }
         }
